@@ -51,15 +51,13 @@ namespace AppServer
             return packet is byte[] ? Encoding.UTF8.GetString((byte[])packet) : Convert.ToString(packet);
         }
 
+        // Callers hold the lock on providers.
         static List<string> Provider(string name)
         {
-            lock (providers)
-            {
-                List<string> records;
-                if (!providers.TryGetValue(name, out records))
-                    providers[name] = records = new List<string>();
-                return records;
-            }
+            List<string> records;
+            if (!providers.TryGetValue(name, out records))
+                providers[name] = records = new List<string>();
+            return records;
         }
 
         public int ProgramLogin(object[] pDataIN, out object[] pDataOUT, out string pStError)
@@ -80,9 +78,8 @@ namespace AppServer
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
             Call("AS_ApplyUpdates", ProviderName, Text(Delta));
-            List<string> records = Provider(ProviderName);
-            lock (records)
-                records.AddRange(Text(Delta).Split('\n'));
+            lock (providers)
+                Provider(ProviderName).AddRange(Text(Delta).Split('\n'));
             ErrorCount = 0;
             return null;
         }
@@ -90,10 +87,9 @@ namespace AppServer
         public object AS_GetRecords(string ProviderName, int Count, out int RecsOut, int Options, string CommandText, ref object[] Params, ref object OwnerData)
         {
             Call("AS_GetRecords", ProviderName, Count, CommandText);
-            List<string> records = Provider(ProviderName);
-            lock (records)
+            lock (providers)
             {
-                List<string> found = records.Where(r => r.Contains(CommandText)).Take(Count < 0 ? int.MaxValue : Count).ToList();
+                List<string> found = Provider(ProviderName).Where(r => r.Contains(CommandText)).Take(Count < 0 ? int.MaxValue : Count).ToList();
                 RecsOut = found.Count;
                 return Packet(found);
             }
@@ -115,17 +111,15 @@ namespace AppServer
         public object AS_GetParams(string ProviderName, ref object OwnerData)
         {
             Call("AS_GetParams", ProviderName);
-            List<string> records = Provider(ProviderName);
-            lock (records)
-                return Packet(new[] { records.Count.ToString() });
+            lock (providers)
+                return Packet(new[] { Provider(ProviderName).Count.ToString() });
         }
 
         public object AS_RowRequest(string ProviderName, object Row, int RequestType, ref object OwnerData)
         {
             Call("AS_RowRequest", ProviderName, Text(Row));
-            List<string> records = Provider(ProviderName);
-            lock (records)
-                return Packet(records.Where(r => r.Contains(Text(Row))).ToList());
+            lock (providers)
+                return Packet(Provider(ProviderName).Where(r => r.Contains(Text(Row))).ToList());
         }
 
         public void AS_Execute(string ProviderName, string CommandText, ref object Params, ref object OwnerData)
@@ -133,9 +127,8 @@ namespace AppServer
             Call("AS_Execute", ProviderName, CommandText);
             if (string.IsNullOrEmpty(CommandText))
                 throw new FaultException("AS_Execute: the command is empty");
-            List<string> records = Provider(ProviderName);
-            lock (records)
-                records.RemoveAll(r => r.Contains(CommandText));
+            lock (providers)
+                Provider(ProviderName).RemoveAll(r => r.Contains(CommandText));
         }
 
         public int Generic(object[] pDataIN, out object[] pDataOUT)
