@@ -46,9 +46,8 @@ namespace KNmArplsBD
             // Builds a new channel rather than reusing the old one, because a WCF channel that has
             // faulted cannot carry further calls.
             Set_Appserver(g_valueA, g_valueB);
-            // Only a login result of exactly 1 is treated as failure. ProgramLogin returns 0 when
-            // the login call itself hits a communication or timeout error, so that case does not
-            // throw here.
+            // A login result of 1 is a failure, also when the login call itself hits a
+            // communication or timeout error.
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
                 throw new COMException(g_Txterror);
         }
@@ -59,7 +58,9 @@ namespace KNmArplsBD
             g_valueB = valueB;
 
             // The channel is taken from the wrapper and the wrapper itself is not kept. Dispose
-            // closes or aborts only the channel.
+            // closes or aborts only the channel; a previous channel is aborted here.
+            if (com != null)
+                ((IClientChannel)(com)).Abort();
             KactusDiscovery.ServiceWrapper<KNmArplsBD.ServiceReference.IAppServerService> proxy;
             proxy = new KactusDiscovery.ServiceWrapper<KNmArplsBD.ServiceReference.IAppServerService>(valueA, valueB);
             com = proxy.Channel;
@@ -324,17 +325,17 @@ namespace KNmArplsBD
             }
             catch (CommunicationException e)
             {
-                // On a communication failure or timeout this returns 0 with the exception text in
+                // On a communication failure or timeout this returns 1 with the exception text in
                 // p_txtError instead of throwing. p_data_out is the integer 0, not an array.
                 p_data_out = 0;
                 p_txtError = e.Message;
-                return 0;
+                return 1;
             }
             catch (TimeoutException e)
             {
                 p_data_out = 0;
                 p_txtError = e.Message;
-                return 0;
+                return 1;
             }
             catch (Exception e)
             {
