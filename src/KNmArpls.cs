@@ -2,8 +2,6 @@ using System;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
 
-using KNmArplsBD;
-
 namespace KNmArplsBD
 {
     /// <summary>
@@ -60,10 +58,8 @@ namespace KNmArplsBD
             // The channel is taken from the wrapper and the wrapper itself is not kept. Dispose
             // closes or aborts only the channel; a previous channel is aborted here.
             if (com != null)
-                ((IClientChannel)(com)).Abort();
-            KactusDiscovery.ServiceWrapper<KNmArplsBD.ServiceReference.IAppServerService> proxy;
-            proxy = new KactusDiscovery.ServiceWrapper<KNmArplsBD.ServiceReference.IAppServerService>(valueA, valueB);
-            com = proxy.Channel;
+                ((IClientChannel)com).Abort();
+            com = new KactusDiscovery.ServiceWrapper<KNmArplsBD.ServiceReference.IAppServerService>(valueA, valueB).Channel;
         }
 
         private void OnChannelFaulted(object sender, EventArgs e)
@@ -128,7 +124,7 @@ namespace KNmArplsBD
                 Params = "";
             object[] parametro;
             object oA;
-            if (Params is object[] && !(Params is System.DBNull))
+            if (Params is object[])
                 parametro = (object[])Params;
             else {
                 parametro = new object[1];
@@ -569,12 +565,12 @@ namespace KNmArplsBD
         {
             if (com != null)
             {
-                if (((IClientChannel)(com)).State == CommunicationState.Faulted)
+                if (((IClientChannel)com).State == CommunicationState.Faulted)
                 {
-                    ((IClientChannel)(com)).Abort();
+                    ((IClientChannel)com).Abort();
                 }
                 else {
-                    ((IClientChannel)(com)).Close();
+                    ((IClientChannel)com).Close();
                 }
             }
         }
