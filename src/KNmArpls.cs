@@ -68,16 +68,16 @@ namespace KNmArplsBD
 
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
-            object oA;
+            object resul;
 
             try
             {
-                oA = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                resul = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 // COM callers receive DBNull rather than null for an empty result.
-                if (oA == null)
+                if (resul == null)
                     return System.DBNull.Value;
                 else
-                    return oA;
+                    return resul;
             }
             catch (FaultException Ex)
             {
@@ -90,22 +90,22 @@ namespace KNmArplsBD
                 // propagates from this catch block unwrapped. Set_Appserver and ProgramLogin must
                 // both have run before this path can work.
                 InicializaServer();
-                object oA2 = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (oA2 == null)
+                resul = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                if (resul == null)
                     return System.DBNull.Value;
                 else
-                    return oA2;
+                    return resul;
             }
             catch (TimeoutException)
             {
                 // A timeout is handled the same way as a communication failure here: one reconnect
                 // and one retry.
                 InicializaServer();
-                object oA3 = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (oA3 == null)
+                resul = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                if (resul == null)
                     return System.DBNull.Value;
                 else
-                    return oA3;
+                    return resul;
             }
             catch (Exception Ex)
             {
@@ -123,7 +123,7 @@ namespace KNmArplsBD
             if (Params is System.DBNull)
                 Params = "";
             object[] parametro;
-            object oA;
+            object resul;
             if (Params is object[])
                 parametro = (object[])Params;
             else {
@@ -132,11 +132,11 @@ namespace KNmArplsBD
             }
             try
             {
-                oA = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref parametro, ref OwnerData);
+                resul = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref parametro, ref OwnerData);
                 // Params is reset to an empty string after the call. Any values the service
                 // returns through the ref array are not copied back to the COM caller.
                 Params = "";
-                return oA;
+                return resul;
             }
             catch (FaultException Ex)
             {
@@ -145,16 +145,16 @@ namespace KNmArplsBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                object oA2 = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref parametro, ref OwnerData);
+                resul = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref parametro, ref OwnerData);
                 Params = "";
-                return oA2;
+                return resul;
             }
             catch (TimeoutException)
             {
                 InicializaServer();
-                object oA3 = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref parametro, ref OwnerData);
+                resul = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref parametro, ref OwnerData);
                 Params = "";
-                return oA3;
+                return resul;
             }
             catch (Exception Ex)
             {
@@ -357,7 +357,7 @@ namespace KNmArplsBD
                 object[] aux2;
                 int resul = com.Generic(aux, out aux2);
                 pDataOUT = aux2;
-                return resul;                
+                return resul;
             }
             catch (FaultException e)
             {
@@ -461,11 +461,7 @@ namespace KNmArplsBD
         {
             try
             {
-                object[] aux;
-                aux = (object[])pDataIN;
-                int resul;
-                resul = com.GenerarRMT(aux);
-                return resul;
+                return com.GenerarRMT((object[])pDataIN);
             }
             catch (FaultException e)
             {
@@ -489,9 +485,7 @@ namespace KNmArplsBD
         {
             try
             {
-                object[] aux;
-                aux = (object[])pDataIN;
-                com.AsignaEmpresa(aux);
+                com.AsignaEmpresa((object[])pDataIN);
             }
             catch (FaultException e)
             {
@@ -531,25 +525,20 @@ namespace KNmArplsBD
             }
             catch (CommunicationException)
             {
-                // Reconnects, logs in again and retries once. The input is cast again because the
-                // first cast's local is not visible in this catch block.
+                // Reconnects, logs in again and retries once.
                 InicializaServer();
-                object[] aux3;
-                object[] aux4;
-                aux3 = (object[])pDataIN;
-                int resul2 = com.EjecutarSQL(aux3, out aux4, out pStError);
-                pDataOUT = aux4;
-                return resul2;
+                aux = (object[])pDataIN;
+                resul = com.EjecutarSQL(aux, out aux2, out pStError);
+                pDataOUT = aux2;
+                return resul;
             }
             catch (TimeoutException)
             {
                 InicializaServer();
-                object[] aux5;
-                object[] aux6;
-                aux5 = (object[])pDataIN;
-                int resul3 = com.EjecutarSQL(aux5, out aux6, out pStError);
-                pDataOUT = aux6;
-                return resul3;
+                aux = (object[])pDataIN;
+                resul = com.EjecutarSQL(aux, out aux2, out pStError);
+                pDataOUT = aux2;
+                return resul;
             }
             catch (Exception e)
             {
